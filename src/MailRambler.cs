@@ -1,0 +1,23 @@
+using System.Net.Mail;
+
+namespace WorkLibrary.MailSender
+{
+    /// <summary>
+    /// Rambler's SMTP server on port 587. It behaves like the other providers.
+    /// </summary>
+    public class MailRambler
+    {
+        /// <summary>
+        /// Only the protocol type comes from the caller. The host and port are fixed here.
+        /// </summary>
+        public static bool SendMail(string pass, MailMessage mail, EMailProtocolType protocolType)
+        {
+            MailProtocol protocol = new MailProtocol { ProtocolType = protocolType, Address = "smtp.rambler.ru", Port = 587 };
+            return SendMail(pass, mail, protocol);
+        }
+        public static bool SendMail(string pass, MailMessage mail, MailProtocol protocol)
+        {
+            return MailProtocols.SendMail(pass, mail, protocol);
+        }
+    }
+}
