@@ -15,10 +15,11 @@ namespace WorkLibrary.MailSender.Example
                 Console.WriteLine("Usage: Example.exe SENDER PASSWORD RECIPIENT SUBJECT BODY [HOST PORT]");
                 return 2;
             }
-            if (!MailGeneral.IsValidEmail(args[0]) || !MailGeneral.IsValidEmail(args[2]))
+            string invalid = !MailGeneral.IsValidEmail(args[0]) ? "sender " + args[0]
+                : !MailGeneral.IsValidEmail(args[2]) ? "recipient " + args[2] : null;
+            if (invalid != null)
             {
-                string which = MailGeneral.IsValidEmail(args[0]) ? "recipient " + args[2] : "sender " + args[0];
-                Console.WriteLine("The " + which + " is not a valid address.");
+                Console.WriteLine("The " + invalid + " is not a valid address.");
                 return 2;
             }
             MailMessage mail = new MailMessage(args[0], args[2], args[3], args[4]);
