@@ -1,3 +1,4 @@
+using System;
 using System.Net.Mail;
 
 namespace WorkLibrary.MailSender
@@ -28,25 +29,25 @@ namespace WorkLibrary.MailSender
         {
             bool isSuccess = false;
             // Unlike the lower layer, a whitespace-only password is rejected here too.
-            if (string.IsNullOrWhiteSpace(pass) || mail == null)
+            if (string.IsNullOrWhiteSpace(pass) || mail?.From == null)
             {
                 return isSuccess;
             }
             // The provider is chosen by the suffix of the sender's address. A domain outside these
             // four gives false without a send attempt.
-            if (mail.From.Address.EndsWith("gmail.com"))
+            if (mail.From.Address.EndsWith("gmail.com", StringComparison.OrdinalIgnoreCase))
             {
                 isSuccess = MailGoogle.SendMail(pass, mail, EMailProtocolType.Smtp);
             }
-            else if (mail.From.Address.EndsWith("rambler.ru"))
+            else if (mail.From.Address.EndsWith("rambler.ru", StringComparison.OrdinalIgnoreCase))
             {
                 isSuccess = MailRambler.SendMail(pass, mail, EMailProtocolType.Smtp);
             }
-            else if (mail.From.Address.EndsWith("mail.ru"))
+            else if (mail.From.Address.EndsWith("mail.ru", StringComparison.OrdinalIgnoreCase))
             {
                 isSuccess = MailRu.SendMail(pass, mail, EMailProtocolType.Smtp);
             }
-            else if (mail.From.Address.EndsWith("yandex.ru"))
+            else if (mail.From.Address.EndsWith("yandex.ru", StringComparison.OrdinalIgnoreCase))
             {
                 isSuccess = MailYandex.SendMail(pass, mail, EMailProtocolType.Smtp);
             }

@@ -96,6 +96,7 @@ namespace WorkLibrary.MailSender.Tests
         {
             AssertSent(mail => MailGeneral.SendMail("gmail-pass", mail, EMailProtocolType.Smtp), NewMail("anna@gmail.com"), "smtp.gmail.com");
             AssertSent(mail => MailGeneral.SendMail("yandex-pass", mail, EMailProtocolType.Smtp), NewMail("gleb@yandex.ru"), "smtp.yandex.ru");
+            AssertSent(mail => MailGeneral.SendMail("mailru-pass", mail, EMailProtocolType.Smtp), NewMail("vera@Mail.RU"), "smtp.mail.ru");
         }
 
         [Fact]
@@ -104,6 +105,7 @@ namespace WorkLibrary.MailSender.Tests
             AssertNotSent(mail => MailGeneral.SendMail("gmail-pass", mail, EMailProtocolType.Smtp), NewMail("anna@example.org"));
             AssertNotSent(mail => MailGeneral.SendMail("  ", mail, EMailProtocolType.Smtp), NewMail("anna@gmail.com"));
             AssertNotSent(mail => MailGeneral.SendMail("gmail-pass", mail, EMailProtocolType.Smtp), null);
+            AssertNotSent(mail => MailGeneral.SendMail("gmail-pass", mail, EMailProtocolType.Smtp), new MailMessage());
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the SMTP servers of Gmail, Rambler, Mail.ru and Yandex (port 587, STARTTLS, AUTH),
-// started by ../run. Logins are checked against ../accounts; each accepted message is stored raw in
-// $STUB_MAIL, after two lines that give the login and the TLS server name that the client asked for.
+// started by ../run. Logins are checked against ../accounts, in any case; each accepted message is
+// stored raw in $STUB_MAIL, after two lines that give the login and the TLS server name that the
+// client asked for.
 const fs = require('fs');
 const path = require('path');
 const { SMTPServer } = require('smtp-server');
@@ -16,7 +17,7 @@ new SMTPServer({
   minVersion: 'TLSv1',
   ciphers: 'DEFAULT:@SECLEVEL=0',
   onAuth(auth, session, callback) {
-    if (accounts.get(auth.username) !== auth.password) {
+    if (accounts.get(auth.username.toLowerCase()) !== auth.password) {
       return callback(new Error('Invalid login or password'));
     }
     callback(null, { user: auth.username });
