@@ -36,15 +36,18 @@ namespace WorkLibrary.MailSender
                 }
                 if (client != null)
                 {
-                    // The sender's address doubles as the login name, so From must be set.
-                    client.Credentials = new NetworkCredential(mail.From.Address, pass);
-                    client.EnableSsl = true;
-                    // The encodings are written onto the caller's MailMessage, so they stay after
-                    // the call.
-                    mail.SubjectEncoding = Encoding.UTF8;
-                    mail.BodyEncoding = Encoding.UTF8;
-                    client.Send(mail);
-                    return true;
+                    using (client)
+                    {
+                        // The sender's address doubles as the login name, so From must be set.
+                        client.Credentials = new NetworkCredential(mail.From.Address, pass);
+                        client.EnableSsl = true;
+                        // The encodings are written onto the caller's MailMessage, so they stay after
+                        // the call.
+                        mail.SubjectEncoding = Encoding.UTF8;
+                        mail.BodyEncoding = Encoding.UTF8;
+                        client.Send(mail);
+                        return true;
+                    }
                 }
             }
             catch (Exception ex)
